@@ -1,0 +1,10 @@
+using SQLite;
+using SQLite.Net.Platform.XamarinAndroid;
+
+namespace EscolaSabatina.Android {
+	public class SQLite_Android {
+		public SQLite.SQLiteConnection GetConnection(string dbname) {
+			return DB.Instance.GetConnection(dbname);
+		}
+	}
+}
