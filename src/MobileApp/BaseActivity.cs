@@ -12,7 +12,6 @@ using Java.Util;
 using System.IO;
 using Android.Text;
 using Com.Cengalabs.Flatui.Views;
-using FlatUI;
 using System.Globalization;
 using System.Threading;
 using Uri = Android.Net.Uri;

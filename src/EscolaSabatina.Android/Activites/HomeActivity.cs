@@ -22,7 +22,7 @@ using Android.Graphics;
 
 namespace EscolaSabatina.Android
 {
-    [Activity(Label = "@string/ApplicationName", Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "@string/ApplicationName", Icon = "@drawable/icon", MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class HomeActivity : BaseActivity
     {        
         protected override int LayoutResource

@@ -6,7 +6,6 @@ using Android.Content;
 
 
 using Android.Text;
-using EscolaSabatina.Client.Class;
 
 namespace EscolaSabatina.Android
 {

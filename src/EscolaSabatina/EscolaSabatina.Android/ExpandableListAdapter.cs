@@ -10,7 +10,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using EscolaSabatina.Client.Class;
 
 
 namespace EscolaSabatina.Android

@@ -16,8 +16,6 @@ using Android.Widget;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
 
-using EscolaSabatina.Client.Class;
-using EscolaSabatina.Client.Database;
 using EscolaSabatina.Android;
 
 namespace EscolaSabatina.Android
@@ -71,6 +69,11 @@ namespace EscolaSabatina.Android
             titulo.Text = _licao.Titulo;
 
             _layout_audio = _view.FindViewById<global::Android.Widget.LinearLayout>(Resource.Id.layout_audio);
+            if (!string.IsNullOrEmpty(_licao.Audio))
+            {
+                audio = new AudioViewRenderer(Activity) { FileSource = _licao.Audio };
+                audio.OnElementChanged(_layout_audio);
+            }
             _layout_conteudo = _view.FindViewById<global::Android.Widget.LinearLayout>(Resource.Id.layout_conteudo);
             if (_licao != null && !string.IsNullOrEmpty(_licao.Content))
             {

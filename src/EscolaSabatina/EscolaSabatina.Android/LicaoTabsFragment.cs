@@ -20,9 +20,6 @@ using Android.Support.V7.App;
 using Android.Media;
 using Android.Graphics.Drawables;
 
-using EscolaSabatina.Client.Class;
-using EscolaSabatina.Client.Database;
-using EscolaSabatina.Client.Service;
 
 namespace EscolaSabatina.Android
 {

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using System.Collections.Generic;
 
-using EscolaSabatina.Client.Class;
 
 namespace EscolaSabatina.Android
 {

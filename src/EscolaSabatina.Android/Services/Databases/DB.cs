@@ -1,7 +1,6 @@
 using System.IO;
 using Android.App;
 using SQLite;
-using SQLite.Net.Platform.XamarinAndroid;
 
 namespace EscolaSabatina.Android {
 	public class DB {

@@ -1,5 +1,4 @@
 using SQLite;
-using SQLite.Net.Platform.XamarinAndroid;
 
 namespace EscolaSabatina.Android {
 	public class SQLite_Android {
