@@ -76,7 +76,7 @@ namespace Android.App
 
         public void Show()
         {
-            if (IsShowing) return;
+            if (IsShowing || (context as Activity)?.IsFinishing == true) return;
             Window = Build();
             IsShowing = true;
             Android.Device.ShowDialog(this, true);

@@ -91,7 +91,7 @@ namespace Android.Content
             if (Data != null) parts.Add("data=" + Data);
             if (Type != null) parts.Add("type=" + Type);
             foreach (var e in Extras) parts.Add(e.Key.Split('.').Last().ToLowerInvariant() + "=" + (e.Value is Intent i ? "[" + i + "]" : e.Value));
-            return string.Join(" ", parts);
+            return string.Join(" ", parts).Replace("\n", " / ");
         }
     }
 

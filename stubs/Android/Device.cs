@@ -44,6 +44,7 @@ namespace Android
         public static Activity Start(Assembly app)
         {
             Looper.Start();
+            top?.Finish();
             // The app's own folder (Personal, on Android the app's files) is $HOME: a new HOME is a new install.
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile));
             Resources.Load(app);
