@@ -75,7 +75,6 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { Extras[name] = value; return this; }
         public int GetIntExtra(string name, int defaultValue) { return Extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue; }
-        public string GetStringExtra(string name) { return Extras.TryGetValue(name, out var v) ? v as string : null; }
 
         public static Intent CreateChooser(Intent target, string title)
         {
@@ -212,8 +211,7 @@ namespace Android.Content.Res
 
     public class ColorStateList : Java.Lang.Object
     {
-        public Android.Graphics.Color DefaultColor { get; private set; }
-        public static ColorStateList ValueOf(Android.Graphics.Color color) { return new ColorStateList { DefaultColor = color }; }
+        public static ColorStateList ValueOf(Android.Graphics.Color color) { return new ColorStateList(); }
     }
 }
 

@@ -121,18 +121,14 @@ namespace Android.Graphics
 
     public class Typeface : Java.Lang.Object
     {
-        internal string Name { get; private set; }
-        internal TypefaceStyle Style { get; private set; }
-        public static readonly Typeface Default = new Typeface { Name = "default" };
+        public static readonly Typeface Default = new Typeface();
 
         /// <summary>Throws when the asset is missing, as Android does.</summary>
         public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
         {
             using (mgr.Open(path)) { }
-            return new Typeface { Name = path };
+            return new Typeface();
         }
-
-        public static Typeface Create(Typeface family, TypefaceStyle style) { return new Typeface { Name = (family ?? Default).Name, Style = style }; }
     }
 
     /// <summary>A bitmap keeps its bytes and its size.</summary>

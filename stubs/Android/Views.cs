@@ -121,7 +121,6 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
 
         public int ChildCount { get { return children.Count; } }
-        public View GetChildAt(int index) { return children[index]; }
 
         public virtual void AddView(View child)
         {
@@ -160,10 +159,9 @@ namespace Android.Views
 
     public class SurfaceView : View, ISurfaceHolder
     {
-        readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
         public SurfaceView(Context context) : base(context) { }
         public ISurfaceHolder Holder { get { return this; } }
-        public void AddCallback(ISurfaceHolderCallback callback) { callbacks.Add(callback); }
+        public void AddCallback(ISurfaceHolderCallback callback) { }
     }
 
     /// <summary>Builds views from the app's layout files.</summary>
@@ -273,7 +271,6 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public Android.Text.InputTypes InputType { get; set; }
         public Typeface Typeface { get; set; } = Typeface.Default;
-        internal Color TextColor { get; private set; } = Color.Black;
 
         public Java.Lang.ICharSequence TextFormatted
         {
@@ -281,8 +278,8 @@ namespace Android.Widget
             set { Text = value?.ToString() ?? ""; }
         }
 
-        public void SetTextColor(Android.Content.Res.ColorStateList colors) { TextColor = colors.DefaultColor; }
-        public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = Typeface.Create(tf, style); }
+        public void SetTextColor(Android.Content.Res.ColorStateList colors) { }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; }
         public void SetLines(int lines) { }
     }
 
