@@ -38,11 +38,13 @@ namespace Android.Content
         public ComponentName StartService(Intent intent)
         {
             var service = (Android.App.IntentService)Activator.CreateInstance(intent.Component);
-            new System.Threading.Thread(() =>
+            var thread = new System.Threading.Thread(() =>
             {
                 try { service.HandleIntent(intent); }
                 catch (Exception e) { Android.Device.Report(e); }
-            }) { IsBackground = true }.Start();
+            }) { IsBackground = true };
+            lock (Android.Device.Services) Android.Device.Services.Add(thread);
+            thread.Start();
             return new ComponentName();
         }
     }

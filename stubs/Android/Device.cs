@@ -24,6 +24,7 @@ namespace Android
         static readonly List<KeyValuePair<Toast, DateTime>> toasts = new List<KeyValuePair<Toast, DateTime>>();
         static List<Entry> last = new List<Entry>();
         internal static List<Intent> Started { get; } = new List<Intent>();
+        internal static List<Thread> Services { get; } = new List<Thread>();
 
         /// <summary>What the app threw on the UI thread or in a service since it started.</summary>
         public static List<Exception> Errors { get; } = new List<Exception>();
@@ -68,6 +69,16 @@ namespace Android
             });
             Looper.Idle();
             return top;
+        }
+
+        /// <summary>Closes the app: its activity ends, its alarms are cancelled and its running services finish their work.</summary>
+        public static void Stop()
+        {
+            top?.Finish();
+            AlarmManager.CancelAll();
+            List<Thread> running;
+            lock (Services) { running = Services.ToList(); Services.Clear(); }
+            foreach (var t in running) t.Join(30000);
         }
 
         /// <summary>Adds an account to the device.</summary>

@@ -13,5 +13,6 @@ class Program
         {
             Console.Write(Android.Device.Run(line));
         }
+        Android.Device.Stop();
     }
 }

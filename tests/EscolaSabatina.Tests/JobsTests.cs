@@ -119,7 +119,9 @@ namespace EscolaSabatina.Tests
             {
                 var play = Number(phone.Run("dump"), "- ImageButton image=play");
                 phone.Run("click " + play);
-                var screen = phone.WaitFor("00:01");
+                Phone.Until(() => Regex.IsMatch(Device.Dump(), "TextView \"00:(0[1-9]|[1-5][0-9])\""));
+                var screen = phone.Run("dump");
+                Assert.Matches("TextView \"00:(0[1-9]|[1-5][0-9])\"", screen);
                 Assert.Contains("ImageButton image=stop", screen);
                 Assert.Contains("SeekBar progress=", screen);
                 phone.Run("click " + play);

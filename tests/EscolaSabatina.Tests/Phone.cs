@@ -27,6 +27,7 @@ namespace EscolaSabatina.Tests
         {
             var home = Directory.CreateTempSubdirectory("escolasabatina").FullName;
             Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             typeof(DB).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             HomeFragment.Licao = null;
             ComentarioFragment.User = null;
@@ -120,6 +121,7 @@ namespace EscolaSabatina.Tests
 
         public void Dispose()
         {
+            Device.Stop();
             if (portal != null && !portal.HasExited) portal.Kill();
         }
     }
