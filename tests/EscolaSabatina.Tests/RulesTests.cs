@@ -60,7 +60,7 @@ namespace EscolaSabatina.Tests
             {
                 var dias = new LicaoDiaDatabase(phone.Context);
                 dias.SaveItens(new List<LicaoDia> { new LicaoDia { Guid = "D1", GuidLicao = "X", Titulo = "antigo" } });
-                dias.SaveItens(new List<LicaoDia> { new LicaoDia { Guid = "D1", GuidLicao = "X", Titulo = "novo" }, new LicaoDia { Guid = "D2", GuidLicao = "X" } });
+                dias.SaveItens(new List<LicaoDia> { new LicaoDia { Guid = "D1", GuidLicao = "X", Titulo = "novo" }, new LicaoDia { Guid = "D2", GuidLicao = "X" }, new LicaoDia { Guid = "D3", GuidLicao = "Y" } });
                 var lista = dias.GetToLicao("X");
                 Assert.Equal(2, lista.Count);
                 Assert.Equal("novo", lista.Single(d => d.Guid == "D1").Titulo);
