@@ -171,7 +171,6 @@ namespace Android
                     else if (command == "longclick") e.LongClick();
                     else if (e.View is EditText edit)
                     {
-                        edit.RaiseFocusChange(true);
                         edit.Text = arg.Length > 1 && arg.StartsWith("\"") && arg.EndsWith("\"") ? arg.Substring(1, arg.Length - 2) : arg;
                         edit.RaiseFocusChange(false);
                     }

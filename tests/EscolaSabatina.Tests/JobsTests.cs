@@ -24,7 +24,7 @@ namespace EscolaSabatina.Tests
         static Phone Day(int dia)
         {
             var phone = new Phone();
-            Phone.Until(() => new LicaoDiaDatabase(phone.Context).GetToLicao("L2").Count == 7 && new PerguntaDatabase(phone.Context).Get("PL2D6") != null);
+            phone.WaitForUpdater();
             Week(phone);
             phone.Run("item fragment_home_list " + dia);
             phone.WaitFor("Primeiro L2D" + dia);
@@ -70,7 +70,7 @@ namespace EscolaSabatina.Tests
         {
             using (var phone = new Phone())
             {
-                Phone.Until(() => new LicaoDiaDatabase(phone.Context).GetToLicao("L2").Count == 7);
+                phone.WaitForUpdater();
                 var screen = Week(phone).Run("dump");
                 Assert.Contains("txt_home_titulo TextView \"Lição 2 - Atual\"", screen);
                 Assert.Equal(7, Regex.Matches(screen, "\\[row \\d\\] lblTitle TextView \"L2 dia").Count);
@@ -151,7 +151,7 @@ namespace EscolaSabatina.Tests
         {
             using (var phone = new Phone())
             {
-                Phone.Until(() => new TrimestreDatabase(phone.Context).List().Count == 3);
+                phone.WaitForUpdater();
                 phone.Run("menu menu_item_licaoantiga");
                 var screen = phone.WaitFor("Lição 1  Primeira");
                 Assert.Contains("items=[4º Trimestre " + Ano + " | 4º Trimestre " + (int.Parse(Ano) - 1) + " | 3º Trimestre " + Ano + "]", screen);
@@ -244,7 +244,7 @@ namespace EscolaSabatina.Tests
         {
             using (var phone = new Phone())
             {
-                Phone.Until(() => new LicaoDiaDatabase(phone.Context).GetToLicao("L2").Count == 7);
+                phone.WaitForUpdater();
                 phone.Run("menu menu_item_config");
                 var screen = phone.WaitFor("fragment_configuracao_rad_fontsize Spinner \"16\"");
                 Assert.Contains("fragment_configuracao_rad_download RadioButton \"Alerta diário\" size=14 checked", screen);
@@ -271,7 +271,7 @@ namespace EscolaSabatina.Tests
         {
             using (var phone = new Phone())
             {
-                Phone.Until(() => new ParametroDatabase(phone.Context).GetItem("Sobre") != null);
+                phone.WaitForUpdater();
                 phone.Run("menu menu_item_sobre");
                 phone.WaitFor("sobre_para_webview WebView page=\"Sobre do portal\"");
             }
@@ -314,7 +314,7 @@ namespace EscolaSabatina.Tests
         {
             using (var phone = new Phone())
             {
-                Phone.Until(() => new PerguntaDatabase(phone.Context).Get("PL2D6") != null && new ParametroDatabase(phone.Context).GetItem("Sobre") != null);
+                phone.WaitForUpdater();
                 Assert.Equal(DateTime.Today, Parametro.DataAtualizacaoPassport(phone.Context));
                 Assert.Equal(DateTime.Today, Parametro.DownloadDate(phone.Context));
                 Assert.Equal(3, new TrimestreDatabase(phone.Context).List().Count);

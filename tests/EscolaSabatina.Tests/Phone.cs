@@ -68,6 +68,12 @@ namespace EscolaSabatina.Tests
             return screen;
         }
 
+        /// <summary>Waits until the daily updater, started with the app, has saved the passport, the quarters and this week's lesson.</summary>
+        public void WaitForUpdater()
+        {
+            Until(() => new TrimestreDatabase(Context).List().Count == 3 && new PerguntaDatabase(Context).Get("PL2D6") != null && new ParametroDatabase(Context).GetItem("Sobre") != null);
+        }
+
         public void OnUi(Action action) { Looper.Invoke(() => { action(); return 0; }); Looper.Idle(); }
 
         public static void Until(Func<bool> condition, int milliseconds = 20000)
