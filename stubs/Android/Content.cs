@@ -32,7 +32,7 @@ namespace Android.Content
             return null;
         }
 
-        public virtual void StartActivity(Intent intent) { Android.Device.Started.Add(intent); }
+        public virtual void StartActivity(Intent intent) { lock (Android.Device.Started) Android.Device.Started.Add(intent); }
 
         /// <summary>An IntentService handles the intent on a thread of its own.</summary>
         public ComponentName StartService(Intent intent)

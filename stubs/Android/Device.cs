@@ -26,9 +26,6 @@ namespace Android
         internal static List<Intent> Started { get; } = new List<Intent>();
         internal static List<Thread> Services { get; } = new List<Thread>();
 
-        /// <summary>What the app threw on the UI thread or in a service since it started.</summary>
-        public static List<Exception> Errors { get; } = new List<Exception>();
-
         static Device() { Looper.Crash += Report; }
 
         class Entry
@@ -45,17 +42,15 @@ namespace Android
         public static Activity Start(Assembly app)
         {
             Looper.Start();
-            top?.Finish();
+            Stop();
             // The app's own folder (Personal, on Android the app's files) is $HOME: a new HOME is a new install.
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile));
             Resources.Load(app);
             lock (dialogs) dialogs.Clear();
             lock (toasts) toasts.Clear();
-            lock (Errors) Errors.Clear();
             lock (Started) Started.Clear();
             lock (Android.Accounts.AccountManager.Accounts) Android.Accounts.AccountManager.Accounts.Clear();
             lock (NotificationManager.Instance.Active) NotificationManager.Instance.Active.Clear();
-            AlarmManager.CancelAll();
             Android.Support.V4.Content.LocalBroadcastManager.Reset();
             Application.Context = new Application();
             var type = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -63,7 +58,6 @@ namespace Android
             {
                 var activity = (Activity)Activator.CreateInstance(type);
                 activity.Title = Resources.App.Value(type.GetCustomAttribute<ActivityAttribute>().Label);
-                top = activity;
                 activity.Create();
                 return activity;
             });
@@ -89,7 +83,6 @@ namespace Android
 
         internal static void Report(Exception e)
         {
-            lock (Errors) Errors.Add(e);
             Console.Error.WriteLine("crash: " + e);
         }
 

@@ -41,7 +41,7 @@ namespace EscolaSabatina.Tests
                 var root = AppContext.BaseDirectory;
                 while (!File.Exists(Path.Combine(root, "EscolaSabatina.sln"))) root = Path.GetDirectoryName(root);
                 var dll = Directory.GetFiles(Path.Combine(root, "stubs", "Portal", "bin"), "Portal.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTime).First();
-                portal = Process.Start(new ProcessStartInfo("dotnet", new[] { dll, file, port.ToString() }) { RedirectStandardOutput = true, RedirectStandardError = true });
+                portal = Process.Start(new ProcessStartInfo("dotnet", new[] { dll, file, port.ToString() }) { RedirectStandardOutput = true });
                 portal.OutputDataReceived += (s, e) => { };
                 portal.BeginOutputReadLine();
                 Until(() => { try { using (new TcpClient("127.0.0.1", port)) return true; } catch { return false; } });
