@@ -49,7 +49,8 @@ namespace EscolaSabatina.Android
                     }
                     else
                     {
-                        return database.Insert(item);
+                        database.Insert(item);
+                        return item.ID;
                     }
                 }
                 catch (Exception e)

@@ -30,7 +30,8 @@ namespace EscolaSabatina.Android
                     }
                     else
                     {
-                        return database.Insert(item);
+                        database.Insert(item);
+                        return item.ID;
                     }
                 }
                 catch (Exception e)

@@ -31,7 +31,8 @@ namespace EscolaSabatina.Android
                 }
                 else
                 {
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.ID;
                 }
             }
         }

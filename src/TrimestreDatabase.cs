@@ -36,14 +36,15 @@ namespace EscolaSabatina.Android
             {
                 if (database.Table<Trimestre>().Any(x => x.Title == item.Title))
                 {
-                    item.ID = database.Table<Trimestre>().First(x => x.Guid == item.Guid).ID;
+                    item.ID = database.Table<Trimestre>().First(x => x.Title == item.Title).ID;
                     database.Update(item);
                     return item.ID;
                 }
                 else
                 {
                     item.ID = 0;
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.ID;
                 }
             }
         }
@@ -58,7 +59,7 @@ namespace EscolaSabatina.Android
                     {
                         if (database.Table<Trimestre>().Any(x => x.Title == item.Title))
                         {
-                            item.ID = database.Table<Trimestre>().First(x => x.Guid == item.Guid).ID;
+                            item.ID = database.Table<Trimestre>().First(x => x.Title == item.Title).ID;
                             database.Update(item);
                         }
                         else

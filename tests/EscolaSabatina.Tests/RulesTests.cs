@@ -71,6 +71,12 @@ namespace EscolaSabatina.Tests
                 perguntas.SaveItens(new List<Pergunta> { new Pergunta { Guid = "P1", Questao = "nova" } });
                 Assert.Equal("nova", perguntas.Get("P1").Questao);
                 Assert.Equal("resposta", perguntas.Get("P1").Resposta);
+
+                var trimestres = new TrimestreDatabase(phone.Context);
+                trimestres.SaveItens(new List<Trimestre> { new Trimestre { Guid = "T1", Title = "1º Trimestre" } });
+                trimestres.SaveItens(new List<Trimestre> { new Trimestre { Guid = "T2", Title = "1º Trimestre" } });
+                trimestres.SaveItem(new Trimestre { Guid = "T3", Title = "1º Trimestre" });
+                Assert.Equal("T3", Assert.Single(trimestres.List()).Guid);
             }
         }
 
@@ -115,7 +121,7 @@ namespace EscolaSabatina.Tests
                 Assert.Null(rest.GetVideos());
                 Assert.Null(rest.GetMessage("L2", 0));
                 Assert.Null(rest.SobreAppicativo());
-                var screen = phone.WaitFor("txt_popup TextView \"Não foi possível carregar as lições.", 40000);
+                var screen = phone.WaitFor("txt_popup TextView \"Não foi possível carregar as lições.", 10000);
                 Assert.Contains("Button \"Tentar novamente\"", screen);
                 Assert.Contains("Button \"Cancelar\"", screen);
             }

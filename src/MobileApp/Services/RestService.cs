@@ -38,10 +38,10 @@ namespace EscolaSabatina.Android
             catch (Exception ex) { }
         }
 
-        public void AddMesage(Message message)
+        public Task<ServiceResponse<Message>> AddMesage(Message message)
         {
             string URL = BaseUrl + "Json/AddComentario/";
-            var response = this.GetAsync(URL, message);
+            return this.GetAsync(URL, message);
         }
 
         public bool RemoveMessagem(string messagem)

@@ -53,9 +53,11 @@ namespace EscolaSabatina.Android {
 					writeStream.Write(buffer, 0, bytesRead);
 					bytesRead = readStream.Read(buffer, 0, Length);
 				}
+			} catch {
+			} finally {
 				readStream.Close();
 				writeStream.Close();
-			} catch { }
+			}
 
 		}
 	}

@@ -48,7 +48,8 @@ namespace EscolaSabatina.Android {
 				}
 				else
 				{
-					return database.Insert(item);
+					database.Insert(item);
+					return item.ID;
 				}
 			}
 		}

@@ -222,7 +222,7 @@ namespace EscolaSabatina.Android
             {
                 if (resizedBitmap != null)
                 {
-                    Bitmap bitmap = Bitmap.CreateScaledBitmap(resizedBitmap, height, width, true);
+                    using (Bitmap bitmap = Bitmap.CreateScaledBitmap(resizedBitmap, width, height, true))
                     using (var ms = new System.IO.MemoryStream())
                     {
                         bitmap.Compress(Bitmap.CompressFormat.Png, 0, ms);

@@ -40,13 +40,15 @@ namespace EscolaSabatina.Android
                 }
                 else
                 {
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.ID;
                 }
             }
         }
 
         public bool SaveItens(Licao[] itens)
         {
+            var salvo = true;
             lock (locker)
             {
                 foreach (var item in itens)
@@ -66,10 +68,11 @@ namespace EscolaSabatina.Android
                     catch (Exception ex)
                     {
                         var error = global::Android.Util.Log.Error("ERROR {0}", ex.Message);
+                        salvo = false;
                     }
                 }
             }
-            return true;
+            return salvo;
         }
 
         public List<Licao> GetTrimestre(string guid)

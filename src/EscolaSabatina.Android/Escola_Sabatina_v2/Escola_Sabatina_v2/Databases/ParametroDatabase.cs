@@ -37,11 +37,12 @@ namespace EscolaSabatina.Android
 
                     update.Value = item.Value;
                     database.Update(update);
-                    return item.ID;
+                    return update.ID;
                 }
                 else
                 {
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.ID;
                 }
             }
         }
