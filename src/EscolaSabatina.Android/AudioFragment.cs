@@ -79,7 +79,8 @@ namespace EscolaSabatina.Android
                         foreach (var item in PodCast.AsEnumerable())
                         {
                             var result= new RestService(Activity).GetPodCast(item);                            
-                            Lista.Add(result);
+                            if (result != null)
+                                Lista.Add(result);
                         }
                     }
 

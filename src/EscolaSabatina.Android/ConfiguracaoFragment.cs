@@ -43,11 +43,11 @@ namespace EscolaSabatina.Android
 
             #region inicialização
 
-            radiodownload.Checked = Parametro.AlertaDiario(Activity);
-            radiodownload.Click += Rad_alertdiario_Click;
+            radiodownload.Checked = Parametro.Download(Activity);
+            radiodownload.Click += Rad_download_Click;
 
-            radio_alertadiario.Checked = Parametro.Download(Activity);
-            radio_alertadiario.Click += Rad_download_Click;
+            radio_alertadiario.Checked = Parametro.AlertaDiario(Activity);
+            radio_alertadiario.Click += Rad_alertdiario_Click;
 
             radio_fontsize.ItemSelected += Rad_fontsize_Click;
             var adapter = new ArrayAdapter<string>(Activity, global::Android.Resource.Layout.SimpleSpinnerItem);
@@ -126,8 +126,8 @@ namespace EscolaSabatina.Android
             RadioButton localRadioButton = sender as RadioButton;
             if (localRadioButton != null)
             {                            
-                
-                Parametro.Download(Activity, localRadioButton.Clickable);
+                localRadioButton.Checked = !Parametro.Download(Activity);
+                Parametro.Download(Activity, localRadioButton.Checked);
             }
         }
         private void Rad_alertdiario_Click(object sender, EventArgs e)
@@ -135,8 +135,8 @@ namespace EscolaSabatina.Android
             RadioButton localRadioButton = sender as RadioButton;
             if (localRadioButton != null)
             {
-                
-                Parametro.AlertaDiario(Activity, localRadioButton.Clickable);
+                localRadioButton.Checked = !Parametro.AlertaDiario(Activity);
+                Parametro.AlertaDiario(Activity, localRadioButton.Checked);
             }
         }
     }

@@ -106,6 +106,12 @@ namespace EscolaSabatina.Android
             return _view;
         }
 
+        public override void OnDestroyView()
+        {
+            t.Stop();
+            base.OnDestroyView();
+        }
+
         private void _buttonVideo_Click(object sender, EventArgs e)
         {
             if (VideoFragment.GuidLicao != string.Empty && VideoFragment.GuidLicao != null)
@@ -154,12 +160,12 @@ namespace EscolaSabatina.Android
                                  {
                                      _nome_progress.Text = Activity.Resources.GetString(Resource.String.fragment_home_msg_checklicaodia);
                                  });
-                                 if (Licao.licaoDia != null && Licao.licaoDia.Count() < 7)
+                                 if (Licao.licaoDia == null || Licao.licaoDia.Count() < 7)
                                  {
                                      var content = new RestService(Activity).GetLicaoConteudo(Licao.licao.Guid);
                                      if (content != null && content.licaoDia.Count() > 0)
                                          Licao.licaoDia = content.licaoDia;
-                                     Licao.licaoDia = Licao.licaoDia.OrderBy(x => x.Data).ToList();
+                                     Licao.licaoDia = Licao.licaoDia?.OrderBy(x => x.Data).ToList();
                                      if (content != null && content.perguntas.Count() > 0)
                                          Licao.perguntas = content.perguntas;
                                  }
@@ -168,11 +174,9 @@ namespace EscolaSabatina.Android
 
                                      Licao.licaoDia = Ext.DistinctBy(Licao.licaoDia.OrderBy(x => x.Data), (x, y) => x.Titulo == y.Titulo).ToList();
 
+                                     Licao.perguntas = new List<Pergunta>();
                                      foreach (var item in Licao.licaoDia)
                                      {
-                                         if (Licao.perguntas == null)
-                                             Licao.perguntas = new List<Pergunta>();
-
                                          Licao.perguntas.AddRange(new PerguntaDatabase(Activity).GetToLicao(item.Guid));
                                      }
                                  }

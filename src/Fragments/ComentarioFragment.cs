@@ -46,7 +46,7 @@ namespace EscolaSabatina.Android
 
         private void In_ItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
         {
-            if (User != null && User.email == "moderador@portal.example")
+            if (User != null && User.email == "moderador@portal.example" && User.email == EsAuth.GetEmail())
             {
                 View row = Activity.LayoutInflater.Inflate(Resource.Layout.RowRadioAction, null);
                 AlertDialog.Builder builder1 = new AlertDialog.Builder(Activity);
@@ -77,7 +77,7 @@ namespace EscolaSabatina.Android
         {
         }
 
-        private void Button_send_Click(object sender, EventArgs e)
+        private async void Button_send_Click(object sender, EventArgs e)
         {
             if (!String.IsNullOrEmpty(OutText.Text))
             {
@@ -98,7 +98,15 @@ namespace EscolaSabatina.Android
                     Guid = System.Guid.NewGuid().ToString(),
                     Nome = User.name
                 };
-                new RestService(Activity).AddMesage(msg);
+                var response = await new RestService(Activity).AddMesage(msg);
+                if (response == null || !response.result)
+                {
+                    var aviso = new AlertDialog.Builder(Activity);
+                    aviso.SetTitle("Comentario");
+                    aviso.SetMessage("Não foi possível enviar o comentario, tente novamente.");
+                    aviso.Show();
+                    return;
+                }
                 Display(msg);
                 
             }

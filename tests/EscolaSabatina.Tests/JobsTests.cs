@@ -169,6 +169,9 @@ namespace EscolaSabatina.Tests
                 phone.WaitFor("Lição 3  Sem dias");
                 phone.Run("click \"Lição 3  Sem dias\"");
                 phone.WaitFor("Esta lição ainda não foi publicada");
+                phone.StopPortal();
+                phone.Run("ok");
+                phone.WaitFor("Esta lição ainda não foi publicada");
             }
         }
 
@@ -199,6 +202,12 @@ namespace EscolaSabatina.Tests
                 phone.Run("child fragment_audio_ex_listview 1 0");
                 Assert.Contains("started android.intent.action.VIEW data=http://portal.example/audio/ContraculturaNT.mp3 type=audio/*", phone.Run("dump"));
             }
+            using (var phone = new Phone(change: d => d["podcasts"] = ((IEnumerable<object>)d["podcasts"]).Skip(1).ToList()))
+            {
+                phone.WaitFor("Lição 2  Atual");
+                phone.OnUi(() => HomeActivity.OnStarFragment(new AudioFragment()));
+                Assert.DoesNotContain("[group 2]", phone.WaitFor("Podcast manacomcevada"));
+            }
         }
 
         [Fact]
@@ -221,7 +230,7 @@ namespace EscolaSabatina.Tests
                 phone.WaitFor("chatmessage_message TextView \"Primeiro comentário\"");
                 phone.Run("type textMessage Olá turma");
                 phone.Run("click buttonSend");
-                Assert.Contains("chatsend_message TextView \"Olá turma\"", phone.Run("dump"));
+                phone.WaitFor("chatsend_message TextView \"Olá turma\"");
                 Phone.Until(() => new RestService(phone.Context).GetMessage("L2", 0).Any(m => m.Text == "Olá turma"));
                 Assert.Contains(new RestService(phone.Context).GetMessage("L2", 0), m => m.Text == "Olá turma" && m.Nome == "Maria");
 
@@ -231,11 +240,19 @@ namespace EscolaSabatina.Tests
                 phone.Run("back");
 
                 phone.Run("longitem listViewComentarios 0");
+                Assert.DoesNotContain("\"Excluir messagem\"", phone.Run("dump"));
+                Device.AddAccount("moderador@portal.example", "com.google");
+                phone.Run("longitem listViewComentarios 0");
                 Assert.Contains("\"Excluir messagem\"", phone.Run("dump"));
                 phone.Run("ok");
                 var lista = new RestService(phone.Context).GetMessage("L2", 0);
                 Assert.DoesNotContain(lista, m => m.Guid == "C1");
                 Assert.DoesNotContain(lista, m => m.Text.Contains("MÉRDA"));
+
+                phone.StopPortal();
+                phone.Run("type textMessage Sem rede");
+                phone.Run("click buttonSend");
+                Assert.DoesNotContain("chatsend_message TextView \"Sem rede\"", phone.WaitFor("Não foi possível enviar o comentario"));
             }
         }
 
@@ -247,9 +264,13 @@ namespace EscolaSabatina.Tests
                 phone.WaitForUpdater();
                 phone.Run("menu menu_item_config");
                 var screen = phone.WaitFor("fragment_configuracao_rad_fontsize Spinner \"16\"");
-                Assert.Contains("fragment_configuracao_rad_download RadioButton \"Alerta diário\" size=14 checked", screen);
-                phone.Run("click fragment_configuracao_rad_download");
-                Assert.Equal("True", new ParametroDatabase(phone.Context).GetItem("AlertaDiario").Value);
+                Assert.Contains("fragment_configuracao_rad_download RadioButton \"Download automático\" size=14 checked", screen);
+                phone.Run("click fragment_configuracao_rad_alertadiario");
+                Assert.False(Parametro.AlertaDiario(phone.Context));
+                Assert.True(Parametro.Download(phone.Context));
+                Assert.Contains("fragment_configuracao_rad_alertadiario RadioButton \"Alerta diário\" size=14 unchecked", phone.Run("dump"));
+                phone.Run("click fragment_configuracao_rad_alertadiario");
+                Assert.True(Parametro.AlertaDiario(phone.Context));
                 phone.Run("select fragment_configuracao_rad_fontsize 5");
                 Assert.Equal(24, Parametro.FontSize(phone.Context));
 

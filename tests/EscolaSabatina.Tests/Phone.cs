@@ -52,6 +52,9 @@ namespace EscolaSabatina.Tests
 
         public Context Context { get { return global::Android.App.Application.Context; } }
 
+        /// <summary>The portal goes away, as when the network drops.</summary>
+        public void StopPortal() { portal.Kill(); portal.WaitForExit(); }
+
         public string Run(string command)
         {
             var output = Device.Run(command);

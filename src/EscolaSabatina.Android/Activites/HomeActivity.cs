@@ -103,7 +103,7 @@ namespace EscolaSabatina.Android
         }
         public static void SharedLicao(LicaoDia licao)
         {
-            sharedText = "<p>"+licao.Titulo+"</p>"+licao.Content+"<p>https://play.google.com/store/apps/details?id=com.velnedex." + RestService.appID + "</p>";
+            sharedText = "<p>"+licao?.Titulo+"</p>"+licao?.Content+"<p>https://play.google.com/store/apps/details?id=com.velnedex." + RestService.appID + "</p>";
         }
 
         void AntiBloqueio()

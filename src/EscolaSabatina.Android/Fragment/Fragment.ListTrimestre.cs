@@ -53,6 +53,12 @@ namespace EscolaSabatina.Android
 			return _view;
 		}
 
+		public override void OnDestroyView()
+		{
+			t.Stop();
+			base.OnDestroyView();
+		}
+
 		private void Spinner_trimestre_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
 		{
 			if (!IsLoad)
@@ -91,8 +97,8 @@ namespace EscolaSabatina.Android
 				 _listLicao = new LicaoDatabase(Activity).GetTrimestre(_trimestre?.Guid);
 
                  Activity.RunOnUiThread(() => { _nome_progress.Text = Resources.GetString(Resource.String.atualizandolicoes); });
-                 var lic = new RestService(Activity).GetLicoes(_trimestre.Guid);
-				 if (lic.data != null)
+                 var lic = _trimestre != null ? new RestService(Activity).GetLicoes(_trimestre.Guid) : null;
+				 if (lic != null && lic.data != null)
 				 {
 					 if (_listLicao == null || lic.data.Count() > _listLicao.Count())
 					 {

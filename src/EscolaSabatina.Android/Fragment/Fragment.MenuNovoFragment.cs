@@ -48,6 +48,12 @@ namespace EscolaSabatina.Android
 			return _view;
 		}
 
+		public override void OnDestroyView()
+		{
+			t.Stop();
+			base.OnDestroyView();
+		}
+
 		private void Spinner_trimestre_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
 		{
 			var item = _listTrimestre[e.Position];

@@ -66,10 +66,10 @@ namespace EscolaSabatina.Android
         private void LoadLicao()
         {
             var titulo = _view.FindViewById<global::Android.Widget.TextView>(Resource.Id.licaotab_title);
-            titulo.Text = _licao.Titulo;
+            titulo.Text = _licao?.Titulo;
 
             _layout_audio = _view.FindViewById<global::Android.Widget.LinearLayout>(Resource.Id.layout_audio);
-            if (!string.IsNullOrEmpty(_licao.Audio))
+            if (!string.IsNullOrEmpty(_licao?.Audio))
             {
                 audio = new AudioViewRenderer(Activity) { FileSource = _licao.Audio };
                 audio.OnElementChanged(_layout_audio);

@@ -61,6 +61,12 @@ namespace EscolaSabatina.Android
             return _view;
         }
 
+        public override void OnDestroyView()
+        {
+            t.Stop();
+            base.OnDestroyView();
+        }
+
         public void LoadLicao()
         {
             Loading(true);
@@ -80,17 +86,16 @@ namespace EscolaSabatina.Android
                     {
                         licaotab_titleprogress.Text = Activity.Resources.GetString(Resource.String.licaotab_load);
                     });
-                    var result = new RestService(Activity).GetLicaoConteudo(Licao.licao.Guid);
-                    Licao.licaoDia = new List<LicaoDia>(result.licaoDia);
-                    Licao.perguntas = result.perguntas;
+                    var result = Licao.licao != null ? new RestService(Activity).GetLicaoConteudo(Licao.licao.Guid) : null;
+                    Licao.licaoDia = result?.licaoDia != null ? new List<LicaoDia>(result.licaoDia) : null;
+                    Licao.perguntas = result?.perguntas;
                 }
                 else
                 {
                     Licao.licaoDia = Licao.licaoDia.OrderBy(x => x.Audio).ToList();
+                    Licao.perguntas = new List<Pergunta>();
                     foreach (var item in Licao.licaoDia)
                     {
-                        if (Licao.perguntas == null)
-                            Licao.perguntas = new List<Pergunta>();
                         Licao.perguntas.AddRange(new PerguntaDatabase(Activity).GetToLicao(item.Guid));
                     }
                 }
