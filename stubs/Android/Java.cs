@@ -6,7 +6,8 @@ namespace Java.Lang
     public class Object : Android.Runtime.IJavaObject, IDisposable
     {
         public IntPtr Handle { get { return IntPtr.Zero; } }
-        public void Dispose() { }
+        public void Dispose() { Dispose(true); }
+        protected virtual void Dispose(bool disposing) { }
     }
 
     public interface IRunnable

@@ -35,6 +35,7 @@ namespace Android.Media
         public void Start() { played.Start(); }
         public void Pause() { played.Stop(); }
         public void Stop() { played.Reset(); offset = 0; }
+        public void Release() { Stop(); }
         public void SeekTo(int msec) { offset = msec; if (played.IsRunning) played.Restart(); else played.Reset(); }
 
         public interface IOnPreparedListener

@@ -96,6 +96,7 @@ namespace EscolaSabatina.Android
                 t.Stop();
                 player.Stop();
             }
+            player?.Release();
         }
 
         private void OnPlay(object sender, System.EventArgs e)
@@ -109,8 +110,15 @@ namespace EscolaSabatina.Android
                     {
                         Task.Factory.StartNew(() =>
                         {
-                            player.Prepare();
-                            player.Start();
+                            try
+                            {
+                                player.Prepare();
+                                player.Start();
+                            }
+                            catch (System.Exception ex)
+                            {
+                                ((global::Android.App.Activity)Context).RunOnUiThread(EErro);
+                            }
                         }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
                     }
                     catch (System.Exception ex)
@@ -220,7 +228,7 @@ namespace EscolaSabatina.Android
                 buttonPlay.SetImageResource(Resource.Drawable.play);
 
             if (viewMain != null)
-                viewMain.Visibility = global::Android.Views.ViewStates.Invisible;
+                viewMain.Visibility = global::Android.Views.ViewStates.Visible;
 
             time.Text = "Erro Network....";
 
@@ -247,7 +255,8 @@ namespace EscolaSabatina.Android
             
                 if (player.CurrentPosition == player.Duration)
                 {
-                    t.Stop();
+                    EStop();
+                    player.Stop();
                 }
             });
         }

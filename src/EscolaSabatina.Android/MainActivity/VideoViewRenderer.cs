@@ -11,8 +11,8 @@ using System;
 
 namespace EscolaSabatina.Android
 {
-    public class VideoViewRenderer : MediaController.IMediaPlayerControl, IJavaObject,
-            IDisposable, MediaPlayer.IOnPreparedListener, ISurfaceHolderCallback
+    public class VideoViewRenderer : Java.Lang.Object, MediaController.IMediaPlayerControl,
+            MediaPlayer.IOnPreparedListener, ISurfaceHolderCallback
     {
 
         private VideoView videoview;
@@ -77,6 +77,7 @@ namespace EscolaSabatina.Android
             try
             {
                 videoview.Holder.AddCallback(this);
+                player?.Release();
                 player = new MediaPlayer();
                 player.SetDataSource(Context, global::Android.Net.Uri.Parse(uriString));
                 player.Prepare();
@@ -132,9 +133,10 @@ namespace EscolaSabatina.Android
             player.Start();
         }
 
-        public void Dispose()
+        protected override void Dispose(bool disposing)
         {
-            Context.Dispose();
+            player?.Release();
+            base.Dispose(disposing);
         }
 
         public int AudioSessionId
@@ -158,14 +160,6 @@ namespace EscolaSabatina.Android
         public bool IsPlaying
         {
             get { return player.IsPlaying; }
-        }
-
-        public IntPtr Handle
-        {
-            get
-            {
-                return Context.Handle;
-            }
         }
     }
 }
