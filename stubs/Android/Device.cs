@@ -199,6 +199,9 @@ namespace Android
                     }
                     else top.OnBackPressed();
                     return "";
+                case "account":
+                    AddAccount(rest, "com.google");
+                    return "";
                 case "ok":
                 case "cancel":
                     var button = command == "ok" ? (dialog as AlertDialog)?.Positive : (dialog as AlertDialog)?.Negative;

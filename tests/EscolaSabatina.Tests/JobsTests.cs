@@ -241,7 +241,7 @@ namespace EscolaSabatina.Tests
 
                 phone.Run("longitem listViewComentarios 0");
                 Assert.DoesNotContain("\"Excluir messagem\"", phone.Run("dump"));
-                Device.AddAccount("moderador@portal.example", "com.google");
+                phone.Run("account moderador@portal.example");
                 phone.Run("longitem listViewComentarios 0");
                 Assert.Contains("\"Excluir messagem\"", phone.Run("dump"));
                 phone.Run("ok");
