@@ -53,17 +53,17 @@ namespace EscolaSabatina.Android
     public class LicaoDiaAdapter : BaseAdapter<LicaoDia>
     {
         private readonly Context _context;
-        public List<LicaoDia> MySimpleItems { get; set; }
+        public List<LicaoDia> _list { get; set; }
 
-        public LicaoDiaAdapter(Context context, List<LicaoDia> resposta)
+        public LicaoDiaAdapter(Context context, List<LicaoDia> itens)
         {
             _context = context;
-            MySimpleItems = resposta;
+            _list = itens;
         }
 
         public override global::Android.Views.View GetView(int position, global::Android.Views.View convertView, global::Android.Views.ViewGroup parent)
         {
-            var item = MySimpleItems[position];
+            var item = _list[position];
             var view = convertView ?? global::Android.Views.LayoutInflater.From(_context).Inflate(Resource.Layout.ListTitle, parent, false);
             var T1 = view.FindViewById<TextView>(Resource.Id.lblTitle);
             T1.TextSize = HomeActivity.TextSize;
@@ -80,11 +80,11 @@ namespace EscolaSabatina.Android
 
         public override int Count
         {
-            get { return MySimpleItems.Count; }
+            get { return _list.Count; }
         }
         public override LicaoDia this[int position]
         {
-            get { return MySimpleItems[position]; }
+            get { return _list[position]; }
         }
     }
 

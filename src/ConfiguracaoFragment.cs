@@ -26,17 +26,17 @@ namespace EscolaSabatina.Android
         {
             this.HasOptionsMenu = true;
             _view = inflater.Inflate(Resource.Layout.FragmentConfiguracao, null);
-            Int();
+            Init();
             return _view;
         }
 
-        private void Int()
+        private void Init()
         {
             #region declarações
 
             var radiodownload = _view.FindViewById<RadioButton>(Resource.Id.fragment_configuracao_rad_download);
             var radio_alertadiario = _view.FindViewById<RadioButton>(Resource.Id.fragment_configuracao_rad_alertadiario);
-            var radio_fontsize = _view.FindViewById<Spinner>(Resource.Id.fragment_configuracao_rad_fontsize);
+            var spinner_fontsize = _view.FindViewById<Spinner>(Resource.Id.fragment_configuracao_rad_fontsize);
             var btn_erase = _view.FindViewById<Button>(Resource.Id.fragment_configuracao_btnerase);
 
             #endregion
@@ -49,7 +49,7 @@ namespace EscolaSabatina.Android
             radio_alertadiario.Checked = Parametro.AlertaDiario(Activity);
             radio_alertadiario.Click += Rad_alertdiario_Click;
 
-            radio_fontsize.ItemSelected += Rad_fontsize_Click;
+            spinner_fontsize.ItemSelected += Spinner_fontsize_ItemSelected;
             var adapter = new ArrayAdapter<string>(Activity, global::Android.Resource.Layout.SimpleSpinnerItem);
             adapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
             adapter.Add("10");
@@ -58,26 +58,26 @@ namespace EscolaSabatina.Android
             adapter.Add("16");
             adapter.Add("20");
             adapter.Add("24");
-            radio_fontsize.Adapter= adapter;
+            spinner_fontsize.Adapter= adapter;
             switch (Parametro.FontSize(Activity))
             {
                 case 10:
-                    radio_fontsize.SetSelection(0);
+                    spinner_fontsize.SetSelection(0);
                 break;
                 case 12:
-                    radio_fontsize.SetSelection(1);
+                    spinner_fontsize.SetSelection(1);
                 break;
                 case 14:
-                    radio_fontsize.SetSelection(2);
+                    spinner_fontsize.SetSelection(2);
                 break;
                 case 16:
-                    radio_fontsize.SetSelection(3);
+                    spinner_fontsize.SetSelection(3);
                 break;
                 case 20:
-                    radio_fontsize.SetSelection(4);
+                    spinner_fontsize.SetSelection(4);
                 break;
                 case 24:
-                    radio_fontsize.SetSelection(5);
+                    spinner_fontsize.SetSelection(5);
                 break;
                 default:
                 break;
@@ -90,14 +90,14 @@ namespace EscolaSabatina.Android
 
         private void Btn_erase_Click(object sender, EventArgs e)
         {
-            View localView = Activity.LayoutInflater.Inflate(Resource.Layout.MyDialogLayout, null);
+            View dialogView = Activity.LayoutInflater.Inflate(Resource.Layout.MyDialogLayout, null);
             AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
-            var ausente = localView.FindViewById<TextView>(Resource.Id.customView_text);
+            var ausente = dialogView.FindViewById<TextView>(Resource.Id.customView_text);
             ausente.Typeface=Typeface.CreateFromAsset(Activity.Assets, "Fonts/ARIAL.TTF");
             ausente.TextFormatted = Html.FromHtml(Activity.Resources.GetString(Resource.String.fragment_configuracao_btn_clear));
             ausente.SetTextColor(ColorStateList.ValueOf(Color.Black));
             ausente.TextSize = HomeActivity.TextSize;
-            builder.SetView(localView);
+            builder.SetView(dialogView);
             builder.SetPositiveButton(Activity.Resources.GetString(Resource.String.applicationMSGsimnao), (s, i) =>
             {
                 new SelectTextDatabase(Activity).DeleteAll();
@@ -114,29 +114,29 @@ namespace EscolaSabatina.Android
             builder.Show();
         }
 
-        private void Rad_fontsize_Click(object sender, EventArgs e)
+        private void Spinner_fontsize_ItemSelected(object sender, EventArgs e)
         {
-            Spinner localSpinner = sender as Spinner;
-            Parametro.FontSize(Activity, localSpinner.SelectedItem.ToString());
-            HomeActivity.TextSize = int.Parse(localSpinner.SelectedItem.ToString());
+            Spinner spinner = sender as Spinner;
+            Parametro.FontSize(Activity, spinner.SelectedItem.ToString());
+            HomeActivity.TextSize = int.Parse(spinner.SelectedItem.ToString());
         }
 
         private void Rad_download_Click(object sender, EventArgs e)
         {
-            RadioButton localRadioButton = sender as RadioButton;
-            if (localRadioButton != null)
+            RadioButton radioButton = sender as RadioButton;
+            if (radioButton != null)
             {                            
-                localRadioButton.Checked = !Parametro.Download(Activity);
-                Parametro.Download(Activity, localRadioButton.Checked);
+                radioButton.Checked = !Parametro.Download(Activity);
+                Parametro.Download(Activity, radioButton.Checked);
             }
         }
         private void Rad_alertdiario_Click(object sender, EventArgs e)
         {
-            RadioButton localRadioButton = sender as RadioButton;
-            if (localRadioButton != null)
+            RadioButton radioButton = sender as RadioButton;
+            if (radioButton != null)
             {
-                localRadioButton.Checked = !Parametro.AlertaDiario(Activity);
-                Parametro.AlertaDiario(Activity, localRadioButton.Checked);
+                radioButton.Checked = !Parametro.AlertaDiario(Activity);
+                Parametro.AlertaDiario(Activity, radioButton.Checked);
             }
         }
     }

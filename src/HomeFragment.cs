@@ -138,7 +138,7 @@ namespace EscolaSabatina.Android
                              });
                              if (Licao.trimestre == null)
                              {
-                                 Licao.trimestre = new TrimestreDatabase(Activity).GetGetLast();
+                                 Licao.trimestre = new TrimestreDatabase(Activity).GetLast();
                              }
                              if (Licao.trimestre != null)
                              {
@@ -241,12 +241,12 @@ namespace EscolaSabatina.Android
                 }
                 else
                 {
-                    View localView = Activity.LayoutInflater.Inflate(Resource.Layout.MyDialogLayout, null);
+                    View dialogView = Activity.LayoutInflater.Inflate(Resource.Layout.MyDialogLayout, null);
                     AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
-                    var ausente = localView.FindViewById<TextView>(Resource.Id.customView_text);
+                    var ausente = dialogView.FindViewById<TextView>(Resource.Id.customView_text);
                     ausente.Text = Activity.Resources.GetString(Resource.String.fragment_home_msg_nolicao);
                     ausente.TextSize = HomeActivity.TextSize;
-                    builder.SetView(localView);
+                    builder.SetView(dialogView);
                     builder.SetPositiveButton(Activity.Resources.GetString(Resource.String.applicationMSGsimnao), (e, i) =>
                     {
                         Init();

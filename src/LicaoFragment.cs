@@ -132,12 +132,12 @@ namespace EscolaSabatina.Android
                     {
                         #region view questao
                         var viewQuestao = Activity.LayoutInflater.Inflate(Resource.Layout.layout_questao, null);
-                        var portalViewQuestao = viewQuestao.FindViewById<global::Android.Widget.TextView>(Resource.Id.layout_questao);
-                        portalViewQuestao.TextFormatted = Html.FromHtml(item.Questao);
-                        portalViewQuestao.TextSize = HomeActivity.TextSize;
+                        var textQuestao = viewQuestao.FindViewById<global::Android.Widget.TextView>(Resource.Id.layout_questao);
+                        textQuestao.TextFormatted = Html.FromHtml(item.Questao);
+                        textQuestao.TextSize = HomeActivity.TextSize;
                         if (!string.IsNullOrEmpty(item.Passagem))
                         {
-                            portalViewQuestao.Click += delegate(object e, EventArgs i)
+                            textQuestao.Click += delegate(object e, EventArgs i)
                             {
                                 var viewAux = Activity.LayoutInflater.Inflate(Resource.Layout.alert_message_ok, null);
                                 var alert = new global::Android.Support.V7.App.AlertDialog.Builder(Activity);
@@ -152,7 +152,7 @@ namespace EscolaSabatina.Android
                                 alert.Show();
                             };
                         }
-                        _layout_perguntas.AddView(portalViewQuestao);
+                        _layout_perguntas.AddView(textQuestao);
                         #endregion
                         #region view resposta
                         var resposta = new EditText(Activity);

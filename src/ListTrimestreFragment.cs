@@ -78,7 +78,7 @@ namespace EscolaSabatina.Android
                  Activity.RunOnUiThread(() => { _nome_progress.Text = Resources.GetString(Resource.String.carregandolicoes); });
 
                  _listTrimestre = _listTrimestre == null ? new TrimestreDatabase(Activity).List() : _listTrimestre;
-				 _trimestre = _trimestre == null ? new TrimestreDatabase(Activity).GetGetLast() : _trimestre;
+				 _trimestre = _trimestre == null ? new TrimestreDatabase(Activity).GetLast() : _trimestre;
 
 				 if (_trimestre == null)
 				 {

@@ -75,7 +75,7 @@ namespace EscolaSabatina.Android
             }
         }
         
-        public Trimestre GetGetLast()
+        public Trimestre GetLast()
         {
             lock (locker)
             {

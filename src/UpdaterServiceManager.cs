@@ -29,7 +29,7 @@ namespace EscolaSabatina.Android
                 {
                     rest.TrimestreAsync();
                     rest.GetLastAsync();
-                    var trimestre = new TrimestreDatabase(this).GetGetLast();
+                    var trimestre = new TrimestreDatabase(this).GetLast();
                     if (trimestre != null)
                         rest.LicaoAsync(trimestre.Guid);
                     Parametro.DownloadDate(this, DateTime.Today);
