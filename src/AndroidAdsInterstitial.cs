@@ -84,7 +84,6 @@ namespace EscolaSabatina.Android
             public override void OnAdLoaded()
             {
                 base.OnAdLoaded();
-                var loaded = AndroidAdsInterstitial.AdView.IsLoaded;
             }
 
             public override void OnAdClosed()

@@ -76,7 +76,7 @@ namespace EscolaSabatina.Android
                             Lista = new List<PodCast>();
                         }
                        
-                        foreach (var item in PodCast.AsEnumerable())
+                        foreach (var item in PodCast)
                         {
                             var result= new RestService(Activity).GetPodCast(item);                            
                             if (result != null)

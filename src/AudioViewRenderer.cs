@@ -243,8 +243,8 @@ namespace EscolaSabatina.Android
             ((global::Android.App.Activity)Context).RunOnUiThread(() =>
             {
                 var current = player.CurrentPosition / 1000;
-                int sec = (int)(current % 60);
-                int min = (int)((current / 60) % 60);
+                int sec = current % 60;
+                int min = (current / 60) % 60;
                 time.Text = $"{min:00}:{sec:00}";
             
                 if (current > 0)
@@ -263,7 +263,7 @@ namespace EscolaSabatina.Android
 
         public bool isOnline()
         {
-            NetworkInfo netInfo = ((ConnectivityManager)((global::Android.App.Activity)Context).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+            NetworkInfo netInfo = ((ConnectivityManager)Context.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
 
             return (netInfo != null && netInfo.IsConnectedOrConnecting);
         }

@@ -34,13 +34,13 @@ namespace EscolaSabatina.Android
             string html = Lista[position].Text;
             if (ComentarioFragment.User != null && ComentarioFragment.User.token == Lista[position].GuidUser)
             { 
-                view = _activity.LayoutInflater.Inflate(Resource.Layout.chat_send, parent, false) as RelativeLayout;
+                view = _activity.LayoutInflater.Inflate(Resource.Layout.chat_send, parent, false);
                 view.FindViewById<TextView>(Resource.Id.chatsend_message).TextFormatted = Html.FromHtml(html);
                 view.FindViewById<TextView>(Resource.Id.chatsend_user).TextFormatted = Html.FromHtml(Lista[position].Nome + " - " + Lista[position].Data.ToLongDateString());
             }
             else
             {
-                view = _activity.LayoutInflater.Inflate(Resource.Layout.chat_message, parent, false) as RelativeLayout;
+                view = _activity.LayoutInflater.Inflate(Resource.Layout.chat_message, parent, false);
                 view.FindViewById<TextView>(Resource.Id.chatmessage_user).TextFormatted = Html.FromHtml(Lista[position].Nome + " - " + Lista[position].Data.ToLongDateString());
                 view.FindViewById<TextView>(Resource.Id.chatmessage_message).TextFormatted = Html.FromHtml(html);
             }

@@ -27,7 +27,6 @@ namespace EscolaSabatina.Android
             }
             catch (Exception ex)
             {
-                string text = ex.Message;
             }
             
         }

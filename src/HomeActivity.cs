@@ -166,8 +166,7 @@ namespace EscolaSabatina.Android
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int id = item.ItemId;
-            switch (id)
+            switch (item.ItemId)
             {
                 case global::Android.Resource.Id.Home:
                     drawerLayout.OpenDrawer(GravityCompat.Start);
@@ -182,7 +181,7 @@ namespace EscolaSabatina.Android
             if (Page == typeof(ListTrimestreFragment).Name)
             {
                 base.OnBackPressed();
-                if ((int)Build.VERSION.SdkInt >= 14)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
                 {
                     //higher than API 14, use new method to finish all
                     FinishAffinity();
@@ -211,7 +210,7 @@ namespace EscolaSabatina.Android
                 Intent intent = new Intent(this, typeof(UpdaterServiceReceiver));
                 PendingIntent pendingIntent = PendingIntent.GetBroadcast(this, UpdaterServiceReceiver.REQUEST_CODE, intent, PendingIntentFlags.UpdateCurrent);
                 long firstMillis = System.Environment.TickCount; // alarm is set right away
-                long intervalMillis = 86400000;
+                long intervalMillis = AlarmManager.IntervalDay;
                 AlarmManager alarm = (AlarmManager)this.GetSystemService(Context.AlarmService);
                 alarm.SetInexactRepeating(AlarmType.RtcWakeup, firstMillis, intervalMillis, pendingIntent);
                 // register to receive a broadcast in this receiver when the service 
@@ -227,7 +226,6 @@ namespace EscolaSabatina.Android
         {
             public override void OnReceive(Context context, Intent intent)
             {
-                var resultCode = intent.GetIntExtra("resultCode", 0);
             }
         }
     }

@@ -67,7 +67,7 @@ namespace EscolaSabatina.Android
                     }
                     catch (Exception ex)
                     {
-                        var error = global::Android.Util.Log.Error("ERROR {0}", ex.Message);
+                        global::Android.Util.Log.Error("ERROR {0}", ex.Message);
                         salvo = false;
                     }
                 }

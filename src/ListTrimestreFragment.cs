@@ -63,8 +63,7 @@ namespace EscolaSabatina.Android
 		{
 			if (!IsLoad)
 			{
-				int i = e.Position;
-				_trimestre = _listTrimestre[i];
+				_trimestre = _listTrimestre[e.Position];
 				Init();
 			}
 		}

@@ -69,8 +69,6 @@ namespace EscolaSabatina.Android
         public static bool EstudouLicao(Context context)
         {
             var estudou = DateParametro("EstudouLicao", null, context);
-            var day = DateTime.Now;
-            var hora = day.Hour;
             return estudou != null
                 ? estudou == DateTime.Today ? true : false
                 : false;

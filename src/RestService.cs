@@ -47,8 +47,7 @@ namespace EscolaSabatina.Android
         public bool RemoveMessagem(string messagem)
         {
             string URL = BaseUrl + "Json/RemoveMessagem?token=YOUR_API_TOKEN&messagem=" + messagem;
-            var response1 = this.GetObject<bool>(URL);
-            return response1;
+            return this.GetObject<bool>(URL);
         }
 
         public async void PassportAsync()

@@ -44,11 +44,7 @@ namespace EscolaSabatina.Android
 		{
 			var item = Lista[e.Position];
 
-			Intent i;
-			global::Android.Net.Uri Url = global::Android.Net.Uri.Parse(item.Url);
-			i = new Intent(Intent.ActionView, Url);
-
-			StartActivity(i);
+			StartActivity(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(item.Url)));
 		}
 
 		async void CarregaDados()

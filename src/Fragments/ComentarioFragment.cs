@@ -59,7 +59,7 @@ namespace EscolaSabatina.Android
                 {
                     try
                     {
-                        Message msg = Listamensagens[(int)e.Position];
+                        Message msg = Listamensagens[e.Position];
                         new RestService(Activity).RemoveMessagem(msg.Guid);
                     }
                     catch (Exception ex) { }

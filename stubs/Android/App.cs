@@ -213,6 +213,7 @@ namespace Android.App
     public class AlarmManager : Java.Lang.Object
     {
         static readonly Dictionary<string, System.Threading.Timer> alarms = new Dictionary<string, System.Threading.Timer>();
+        public const long IntervalDay = 86400000;
 
         public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
         {

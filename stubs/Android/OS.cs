@@ -7,7 +7,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { JellyBean = 16, JellyBeanMr1 = 17, M = 23 }
+    public enum BuildVersionCodes { IceCreamSandwich = 14, JellyBean = 16, JellyBeanMr1 = 17, M = 23 }
 
     public static class Build
     {
