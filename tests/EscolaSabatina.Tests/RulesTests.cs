@@ -4,7 +4,7 @@ using Xunit;
 
 namespace EscolaSabatina.Tests
 {
-    /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+    /// <summary>The rules, branches and error paths that the features rest on.</summary>
     public class RulesTests
     {
         [Fact]

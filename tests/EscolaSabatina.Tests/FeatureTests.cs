@@ -7,8 +7,8 @@ using Xunit;
 
 namespace EscolaSabatina.Tests
 {
-    /// <summary>One test a job, driven as the launcher drives the app.</summary>
-    public class JobsTests
+    /// <summary>One test a feature, driven as the launcher drives the app.</summary>
+    public class FeatureTests
     {
         static readonly string Ano = Phone.Ano;
 
